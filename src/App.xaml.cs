@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace DBUserPasswordManager
+{
+    public partial class App : Application
+    {
+    }
+}
