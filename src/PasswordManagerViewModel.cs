@@ -206,19 +206,6 @@ namespace DBUserPasswordManager
                     {
                         ErrorMessage = PwdMgrRes.ResourceManager.GetString("PwdSame");
                     }
-
-
-                    // These compare the NotifyProperty objects, not their values, so the two are
-                    // always different and any unequal text ends with the mismatch error.
-                    if (_confirmNewPassword != _newPassword)
-                    {
-                        ErrorMessage = PwdMgrRes.ResourceManager.GetString("PwdSame");
-                        return; //returning because if the first condition fails then no point of continuing
-                    }
-                    else if (_confirmNewPassword == _newPassword)
-                    {
-                        ErrorMessage = string.Empty;
-                    }
                 }
             }
         }
