@@ -1,4 +1,8 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using BisBase.Core;
 
@@ -31,6 +35,9 @@ namespace DBUserPasswordManager
             // Sets the thread UI culture first so every GetString call that follows resolves in
             // that culture.
             InitializePasswordManager();
+            PasswordManagerViewModel viewModel = new PasswordManagerViewModel();
+            viewModel.PropertyChanged += ViewModel_PropertyChanged;
+            DataContext = viewModel;
             lblTitle.Text = PwdMgrRes.ResourceManager.GetString("Title");
             lblSelUser.Content = PwdMgrRes.ResourceManager.GetString("UserSelect");
             lblTypPwd.Content = PwdMgrRes.ResourceManager.GetString("TypePassword");
@@ -65,6 +72,61 @@ namespace DBUserPasswordManager
         {
            // The title-bar X button and btnExit both use this handler.
            Close();
+        }
+        #endregion
+        #region View Model
+        private PasswordManagerViewModel ViewModel
+        {
+            get { return (PasswordManagerViewModel)DataContext; }
+        }
+
+        // A PasswordBox's text can't be bound, so it is handed on here and taken back below.
+        private void pwdTypPwd_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ViewModel.NewPassword = pwdTypPwd.Password;
+        }
+
+        private void pwdReTypPwd_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ViewModel.ConfirmNewPassword = pwdReTypPwd.Password;
+        }
+
+        private void pwdSQLAccountPwd_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ViewModel.AdminLoginPassword = pwdSQLAccountPwd.Password;
+        }
+
+        private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            switch (e.PropertyName)
+            {
+                case "NewPassword":
+                    TakePassword(pwdTypPwd, ViewModel.NewPassword);
+                    break;
+                case "ConfirmNewPassword":
+                    TakePassword(pwdReTypPwd, ViewModel.ConfirmNewPassword);
+                    break;
+                case "AdminLoginPassword":
+                    TakePassword(pwdSQLAccountPwd, ViewModel.AdminLoginPassword);
+                    break;
+                case "DialogVisible":
+                    // The view model reads DialogCommit right after setting DialogVisible, so the
+                    // answer is given here, before that setter returns.
+                    if (ViewModel.DialogVisible)
+                    {
+                        string services = string.Join(Environment.NewLine, ViewModel.BISServiceCollection.Select(s => s.Type + " : " + s.Component + " : " + s.Action));
+                        ViewModel.DialogCommit = MessageBox.Show(this, services, Title, MessageBoxButton.OKCancel) == MessageBoxResult.OK;
+                    }
+                    break;
+            }
+        }
+
+        private static void TakePassword(PasswordBox passwordBox, string password)
+        {
+            if (passwordBox.Password != password)
+            {
+                passwordBox.Password = password;
+            }
         }
         #endregion
         #region Mouse Events
