@@ -11,6 +11,7 @@ using System.Threading;
 using System.Xml;
 using log4net;
 using log4net.Config;
+using log4net.Repository;
 using Microsoft.Win32;
 
 namespace BisBase.Core
@@ -28,18 +29,16 @@ namespace BisBase.Core
 
     public static class Logger
     {
-        private static bool _configured;
-
         /// <summary>
         /// A logger named after the calling class; log4net is configured on the first call.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ILog GetLogger()
         {
-            if (!_configured)
+            ILoggerRepository repository = LogManager.GetRepository(typeof(Logger).Assembly);
+            if (!repository.Configured)
             {
-                BasicConfigurator.Configure(LogManager.GetRepository(typeof(Logger).Assembly));
-                _configured = true;
+                BasicConfigurator.Configure(repository);
             }
             Type caller = new StackFrame(1, false).GetMethod().DeclaringType;
             return LogManager.GetLogger(typeof(Logger).Assembly, caller);
