@@ -50,6 +50,7 @@ namespace DBUserPasswordManager.Manager
                     }
                 }
             }
+            wmi.Dispose();
             // No matching instance is an error rather than a null return, so callers never receive
             // null.
             if (wmiObject == null)
@@ -89,7 +90,10 @@ namespace DBUserPasswordManager.Manager
                 methodParmeter.SetPropertyValue("CredentialsType", CredentialsType);
                 methodParmeter.SetPropertyValue("UserName", UserName);
                 methodParmeter.SetPropertyValue("Password", Password);
-                wmiObject.InvokeMethod("SetDatabaseConnection", methodParmeter, null);
+                ManagementBaseObject outParameter = wmiObject.InvokeMethod("SetDatabaseConnection", methodParmeter, null);
+                // A non-zero HRESULT means the reporting service rejected the new settings.
+                if (Convert.ToInt32(outParameter.GetPropertyValue("HRESULT")) != 0)
+                    throw new Exception("Reporting service SetDatabaseConnection failed with HRESULT " + outParameter.GetPropertyValue("HRESULT"));
             }
         }
         
