@@ -770,6 +770,10 @@ namespace DBUserPasswordManager
                 {
                     logger.Error("Additional error info " + FinalErrorMessage);
                 }
+                else
+                {
+                    FinalErrorMessage = ex.Message;
+                }
             }
         }
 
@@ -1054,8 +1058,8 @@ namespace DBUserPasswordManager
         private void RestartService()
         {
             // Only a running service is restarted; a stopped one stays stopped. WaitForStatus has
-            // no timeout, so a service that hangs blocks the worker, and any error is logged and
-            // not reported to the user.
+            // no timeout, so a service that hangs blocks the worker; an error is logged and
+            // added to the errors reported to the user.
             using (ServiceController sc = new ServiceController("BIS EventLog Manager"))
             {
                 try
@@ -1071,6 +1075,7 @@ namespace DBUserPasswordManager
                 catch (Exception ex)
                 {
                     logger.Error(ex);
+                    FinalErrorMessage = FinalErrorMessage + Environment.NewLine + "Error when restarting service BIS EventLog Manager , error message : " + ex.Message;
                 }
             }
         }
