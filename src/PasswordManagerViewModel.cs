@@ -855,6 +855,7 @@ namespace DBUserPasswordManager
 
                 }
             }
+            srvman.Dispose();
             return result;
         }
 

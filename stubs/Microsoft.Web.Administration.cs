@@ -8,7 +8,7 @@ using System.Xml;
 
 namespace Microsoft.Web.Administration
 {
-    public class ServerManager
+    public class ServerManager : IDisposable
     {
         private static readonly string ConfigFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), @"System32\inetsrv\config\applicationHost.config");
 
@@ -28,6 +28,11 @@ namespace Microsoft.Web.Administration
         }
 
         public List<Site> Sites { get; private set; }
+
+        // The stand-in reads the file once and holds no handle.
+        public void Dispose()
+        {
+        }
     }
 
     public class Site
