@@ -1119,7 +1119,7 @@ namespace DBUserPasswordManager
         /// </summary>
         private void Reset()
         {
-            SelectedUserLoginName = "logbuch_query";
+            SelectedUserLoginName = IsLoginServer ? "logbuch_query" : "MgtS-Service";
             NewPassword = string.Empty;
             ConfirmNewPassword = string.Empty;
             ErrorMessage = string.Empty;
