@@ -92,8 +92,9 @@ namespace DBUserPasswordManager.Manager
                 methodParmeter.SetPropertyValue("Password", Password);
                 ManagementBaseObject outParameter = wmiObject.InvokeMethod("SetDatabaseConnection", methodParmeter, null);
                 // A non-zero HRESULT means the reporting service rejected the new settings.
-                if (Convert.ToInt32(outParameter.GetPropertyValue("HRESULT")) != 0)
-                    throw new Exception("Reporting service SetDatabaseConnection failed with HRESULT " + outParameter.GetPropertyValue("HRESULT"));
+                int hresult = Convert.ToInt32(outParameter.GetPropertyValue("HRESULT"));
+                if (hresult != 0)
+                    throw new Exception("Reporting service SetDatabaseConnection failed with HRESULT " + hresult);
             }
         }
         
