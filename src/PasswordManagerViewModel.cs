@@ -127,7 +127,7 @@ namespace DBUserPasswordManager
             _showPassword = new NotifyProperty<bool>(this, "ShowPassword", false);
             _showPasswordVisibility = new NotifyProperty<Visibility>(this, "ShowPasswordVisibility", Visibility.Collapsed);
             _hidePasswordVisibiliity = new NotifyProperty<Visibility>(this, "HidePasswordVisibility", Visibility.Visible);
-            _BISServices = new NotifyProperty<ObservableCollection<BISService>>(this, "BISServices", default(ObservableCollection<BISService>));
+            _BISServices = new NotifyProperty<ObservableCollection<BISService>>(this, "BISServiceCollection", default(ObservableCollection<BISService>));
             _isLoginServer = new NotifyProperty<bool>(this, "IsLoginServer", true);
             _accountType = new NotifyProperty<string>(this, "AccountType", string.Empty);
             _accountLocation = new NotifyProperty<string>(this, "AccountLocation", string.Empty);
