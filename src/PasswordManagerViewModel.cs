@@ -193,11 +193,11 @@ namespace DBUserPasswordManager
                     // error is shown, so the message appears only on a real mismatch.
                     if (_confirmNewPassword.Value.Length == _newPassword.Value.Length)
                     {
-                        if (_confirmNewPassword!=_newPassword)
+                        if (_confirmNewPassword.Value != _newPassword.Value)
                         {
                             ErrorMessage = PwdMgrRes.ResourceManager.GetString("PwdSame");
                         }
-                        else if (_confirmNewPassword == _newPassword)
+                        else if (_confirmNewPassword.Value == _newPassword.Value)
                         {
                             ErrorMessage = string.Empty;
                         }
