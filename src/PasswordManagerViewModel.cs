@@ -798,7 +798,7 @@ namespace DBUserPasswordManager
                     if (File.Exists(webConfigFile))
                     {
                         //EXAM-1460 : Power Shell execution was failing due to session expiry. So load config as XML document. Using xPath will allow searching location section as well.
-                        var webConfig = new XmlDocument(); ;
+                        var webConfig = new XmlDocument();
                         // Loaded as XML and searched with XPath so the variable is also found
                         // inside a location section.
                         webConfig.Load(webConfigFile);
