@@ -617,7 +617,7 @@ namespace DBUserPasswordManager
         {
             get
             {
-                return new DelegateCommand(new Action(this.UpdatePassword));
+                return new DelegateCommand(this.UpdatePassword);
             }
         }
 
@@ -625,12 +625,12 @@ namespace DBUserPasswordManager
         {
             get
             {
-                return new DelegateCommand(new Action(() =>
+                return new DelegateCommand(() =>
                 {
                     LoginScreenVisibilty = Visibility.Collapsed;
                     ChangePwdScreenVisibilty = Visibility.Visible;
                     InfoScreenVisibilty = Visibility.Collapsed;
-                }));
+                });
             }
         }
 
@@ -639,12 +639,12 @@ namespace DBUserPasswordManager
         {
             get
             {
-                return new DelegateCommand(new Action(() =>
+                return new DelegateCommand(() =>
                 {
                     LoginScreenVisibilty = Visibility.Visible;
                     ChangePwdScreenVisibilty = Visibility.Collapsed;
                     InfoScreenVisibilty = Visibility.Collapsed;
-                }));
+                });
             }
         }
 
@@ -652,12 +652,12 @@ namespace DBUserPasswordManager
         {
             get
             {
-                return new DelegateCommand(new Action(() =>
+                return new DelegateCommand(() =>
                 {
                     LoginScreenVisibilty = Visibility.Collapsed;
                     ChangePwdScreenVisibilty = Visibility.Visible;
                     InfoScreenVisibilty = Visibility.Collapsed;
-                }));
+                });
             }
         }
 
@@ -665,10 +665,10 @@ namespace DBUserPasswordManager
         {
             get
             {
-                return new DelegateCommand(new Action(() =>
+                return new DelegateCommand(() =>
                 {
                     ChangePasswordLib.Reboot.DoExitWindows("MgtS-Service password change");
-                }));
+                });
             }
         }
 
