@@ -837,25 +837,26 @@ namespace DBUserPasswordManager
         private static string GetPhysicalPathOfIISApp(string appPath)
         {
             string result = string.Empty;
-            ServerManager srvman = new ServerManager();
-            foreach (Site site in srvman.Sites)
+            using (ServerManager srvman = new ServerManager())
             {
-                foreach (Microsoft.Web.Administration.Application app in site.Applications)
+                foreach (Site site in srvman.Sites)
                 {
-                    // When several sites host "/sc/api", the last match wins; an app without a
-                    // virtual directory is skipped and leaves the result as it was.
-                    if (app.Path == appPath)
+                    foreach (Microsoft.Web.Administration.Application app in site.Applications)
                     {
-                        VirtualDirectory vd = app.VirtualDirectories.FirstOrDefault();
-                        if (vd != null)
+                        // When several sites host "/sc/api", the last match wins; an app without a
+                        // virtual directory is skipped and leaves the result as it was.
+                        if (app.Path == appPath)
                         {
-                            result = vd.PhysicalPath;
+                            VirtualDirectory vd = app.VirtualDirectories.FirstOrDefault();
+                            if (vd != null)
+                            {
+                                result = vd.PhysicalPath;
+                            }
                         }
-                    }
 
+                    }
                 }
             }
-            srvman.Dispose();
             return result;
         }
 

@@ -38,6 +38,7 @@ namespace DBUserPasswordManager.Manager
 
 
 
+            using (wmi)
             using (ManagementObjectCollection wmiObjectColl = wmi.GetInstances())
             {
                 foreach (ManagementObject obj in wmiObjectColl)
@@ -50,7 +51,6 @@ namespace DBUserPasswordManager.Manager
                     }
                 }
             }
-            wmi.Dispose();
             // No matching instance is an error rather than a null return, so callers never receive
             // null.
             if (wmiObject == null)
